@@ -1,0 +1,8 @@
+namespace Encore.WcfRestUtilities
+{
+    public interface IAuthenticationKey
+    {
+        long Id { get; }
+        string Value { get; }
+    }
+}
