@@ -1,0 +1,7 @@
+namespace Encore.Utilities
+{
+    public interface IFactory<T>
+    {
+        T Create();
+    }
+}
