@@ -25,10 +25,9 @@ namespace Encore.WcfRestUtilities
         {
             IRESTService servicePorxy;
 
-            using (WebChannelFactory<IRESTService> webChannelFactory = RestClientUtilities.CreateWebChannelFactory<IRESTService>(wcfRestServiceBaseAddress))
-            {
-                servicePorxy = webChannelFactory.CreateChannel();
-            }
+            // The factory stays open: closing it would close the proxy it makes
+            WebChannelFactory<IRESTService> webChannelFactory = RestClientUtilities.CreateWebChannelFactory<IRESTService>(wcfRestServiceBaseAddress);
+            servicePorxy = webChannelFactory.CreateChannel();
 
             return servicePorxy;
         }
