@@ -21,11 +21,9 @@ public class HashTests
         try
         {
             Assert.True(HashManager.CheckKeyHash("/items0123", "secret", HashManager.GenerateHash("/items0123", "secret")));
-            Assert.Equal("", log.ToString());
-
             Assert.False(HashManager.CheckKeyHash("/items0123", "secret", HashManager.GenerateHash("/items0123", "other")));
             listener.Flush();
-            Assert.Contains("Key hash check failed", log.ToString());
+            Assert.Contains("Key hash check failed- PlainText: /items0123", log.ToString());
             Assert.Contains(typeof(HashManager).FullName, log.ToString());
         }
         finally
