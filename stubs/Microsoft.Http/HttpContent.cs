@@ -5,7 +5,7 @@ namespace Microsoft.Http
 {
     public class HttpContent : IDisposable
     {
-        public HttpContent(byte[] body, string contentType)
+        internal HttpContent(byte[] body, string contentType)
         {
             this.Body = body;
             this.ContentType = contentType;

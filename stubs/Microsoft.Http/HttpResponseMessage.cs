@@ -12,7 +12,7 @@ namespace Microsoft.Http
             this.Content = content;
         }
 
-        public HttpStatusCode StatusCode { get; private set; }
+        private HttpStatusCode StatusCode { get; set; }
 
         public HttpContent Content { get; private set; }
 
