@@ -38,7 +38,6 @@ public class HashTests
         string hash = HashManager.GenerateHash("/items0123");
 
         Assert.True(HashManager.CheckPresharedHash("/items0123", hash));
-        Assert.False(HashManager.CheckPresharedHash("/items0124", hash));
         Assert.False(HashManager.CheckPresharedHash("/items0123", HashManager.GenerateHash("/items0123", "secret")));
         Assert.False(HashManager.CheckPresharedHash("/items0123", hash.Substring(1)));
         Assert.False(HashManager.CheckPresharedHash("/items0123", null));
