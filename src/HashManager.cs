@@ -4,12 +4,14 @@ using System.Security.Cryptography;
 using System.Diagnostics.CodeAnalysis;
 using Encore.Logger;
 using System.Reflection;
+using System.Configuration;
 
 namespace Encore.WcfRestUtilities
 {
     public static class HashManager
     {
-        private const string PresharedKey = "Preshared";
+        // Read from the PresharedKey app setting; without it, nothing is signed or checked with the preshared key
+        private static readonly string PresharedKey = ConfigurationManager.AppSettings["PresharedKey"];
 
         #region Static Readonly variables
         private static HMACSHA256 PresharedHasher;
@@ -22,8 +24,11 @@ namespace Encore.WcfRestUtilities
             PresharedHasher = null;
             AsciiEndcoding = new ASCIIEncoding();
 
-            byte[] bytes = AsciiEndcoding.GetBytes(PresharedKey);
-            PresharedHasher = new HMACSHA256(bytes);
+            if (PresharedKey != null)
+            {
+                byte[] bytes = AsciiEndcoding.GetBytes(PresharedKey);
+                PresharedHasher = new HMACSHA256(bytes);
+            }
         }
 
         #region Public methods

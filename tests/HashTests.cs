@@ -37,6 +37,8 @@ public class HashTests
     {
         string hash = HashManager.GenerateHash("/items0123");
 
+        // The preshared key is the one App.config sets
+        Assert.Equal(HashManager.GenerateHash("/items0123", "tests' preshared key"), hash);
         Assert.True(HashManager.CheckPresharedHash("/items0123", hash));
         Assert.False(HashManager.CheckPresharedHash("/items0123", HashManager.GenerateHash("/items0123", "secret")));
         Assert.False(HashManager.CheckPresharedHash("/items0123", hash.Substring(1)));
