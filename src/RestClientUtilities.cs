@@ -23,13 +23,13 @@ namespace Encore.WcfRestUtilities
         public static IRESTService GetServiceProxy<IRESTService>(string wcfRestServiceBaseAddress)
             where IRESTService : class
         {
-            IRESTService servicePorxy;
+            IRESTService serviceProxy;
 
             // The factory stays open: closing it would close the proxy it makes
             WebChannelFactory<IRESTService> webChannelFactory = RestClientUtilities.CreateWebChannelFactory<IRESTService>(wcfRestServiceBaseAddress);
-            servicePorxy = webChannelFactory.CreateChannel();
+            serviceProxy = webChannelFactory.CreateChannel();
 
-            return servicePorxy;
+            return serviceProxy;
         }
         // Used to execute Post REST operations
         [SuppressMessage("Microsoft.Usage", "CA2234:PassSystemUriObjectsInsteadOfStrings", MessageId = "Microsoft.Http.HttpClient.#Post(System.String,Microsoft.Http.HttpContent)", Justification = "The entity in question for REST services is based on a URI. Creating Uri objects causes exceptions, so they should be avoided.")]
