@@ -15,18 +15,18 @@ namespace Encore.WcfRestUtilities
 
         #region Static Readonly variables
         private static HMACSHA256 PresharedHasher;
-        private static ASCIIEncoding AsciiEndcoding;
+        private static ASCIIEncoding AsciiEncoding;
         #endregion
 
         [SuppressMessage("Microsoft.Performance", "CA1810:InitializeReferenceTypeStaticFieldsInline", Justification = "This usage stops the sonar violation of complexity.")]
         static HashManager()
         {
             PresharedHasher = null;
-            AsciiEndcoding = new ASCIIEncoding();
+            AsciiEncoding = new ASCIIEncoding();
 
             if (PresharedKey != null)
             {
-                byte[] bytes = AsciiEndcoding.GetBytes(PresharedKey);
+                byte[] bytes = AsciiEncoding.GetBytes(PresharedKey);
                 PresharedHasher = new HMACSHA256(bytes);
             }
         }
@@ -34,7 +34,7 @@ namespace Encore.WcfRestUtilities
         #region Public methods
         public static bool CheckPresharedHash(string plainText, string providedHash)
         {
-            byte[] bytes = AsciiEndcoding.GetBytes(plainText);
+            byte[] bytes = AsciiEncoding.GetBytes(plainText);
             byte[] hashArray;
 
             lock (PresharedHasher)
@@ -72,8 +72,8 @@ namespace Encore.WcfRestUtilities
         /// <returns></returns>
         public static string GenerateHash(string plainText, string key)
         {
-            byte[] plainBytes = AsciiEndcoding.GetBytes(plainText);
-            byte[] keyBytes = AsciiEndcoding.GetBytes(key);
+            byte[] plainBytes = AsciiEncoding.GetBytes(plainText);
+            byte[] keyBytes = AsciiEncoding.GetBytes(key);
             byte[] hashArray;
             
             using (HMACSHA256 hasher = new HMACSHA256(keyBytes))
