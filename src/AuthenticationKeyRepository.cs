@@ -7,7 +7,7 @@ namespace Encore.WcfRestUtilities
 
     // The AuthenticationKeyRepository is simply a dictionary with no additional methods or properties.
     // It is used primarily to provide a mechanism to create a specific hashtable type for the IOC container
-    [SuppressMessage("Microsoft.Performance", "CA1812:AvoidUninstantiatedInternalClasses")] // AuthenacationKeyRepository is created to setup IOC rules.
+    [SuppressMessage("Microsoft.Performance", "CA1812:AvoidUninstantiatedInternalClasses")] // AuthenticationKeyRepository is created to setup IOC rules.
     internal class AuthenticationKeyRepository : ConcurrentDictionary<Uri, IAuthenticationKey>, IAuthenticationKeyRepository
     {
 
